@@ -64,7 +64,7 @@ public static class Host
                     break;
                 case "hold": Input.held.Add(_words[1]); break;
                 case "release": Input.held.Remove(_words[1]); break;
-                case "axis": Input.axes[_words[1] + (_words.Length > 3 ? " " + _words[2] : "")] = float.Parse(_words[^1], CultureInfo.InvariantCulture); break;
+                case "axis": Input.axes[string.Join(" ", _words[1..^1])] = float.Parse(_words[^1], CultureInfo.InvariantCulture); break;
                 default: Console.WriteLine("Commands: wait SECONDS, click OBJECT METHOD [ARG], key NAME, hold NAME, release NAME, axis NAME VALUE, show"); break;
             }
         } catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException) {

@@ -38,7 +38,7 @@ public static class Scenes
 
     static FieldInfo field(object owner, string name)
     {
-        return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+        return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             ?? throw new MissingFieldException(owner.GetType().Name, name);
     }
 

@@ -29,7 +29,7 @@ namespace UnityEngine
     public class Animator : Component
     {
         public AnimatorState[] states = new AnimatorState[0];
-        public AnimatorState current { get; private set; }
+        AnimatorState _current;
         readonly Dictionary<int, bool> _parameters = new Dictionary<int, bool>();
         readonly List<int> _requests = new List<int>();
         float _stateTime;
@@ -64,16 +64,16 @@ namespace UnityEngine
         internal void step(float deltaTime)
         {
             _stateTime += deltaTime;
-            if (current != null && current.length > 0f && _stateTime >= current.length && isSet(StringToHash(current.next))) {
-                go(states.First(s => s.name == current.next));
+            if (_current != null && _current.length > 0f && _stateTime >= _current.length && isSet(StringToHash(_current.next))) {
+                go(states.First(s => s.name == _current.next));
             }
             while (_requests.Count > 0) {
                 int _id = _requests[0];
                 _requests.RemoveAt(0);
                 AnimatorState _state = states.FirstOrDefault(s => StringToHash(s.name) == _id);
-                if (_state != null && _state != current && isSet(_id)) go(_state);
+                if (_state != null && _state != _current && isSet(_id)) go(_state);
             }
-            foreach (StateMachineBehaviour _behaviour in current?.behaviours ?? new StateMachineBehaviour[0]) {
+            foreach (StateMachineBehaviour _behaviour in _current?.behaviours ?? new StateMachineBehaviour[0]) {
                 Engine.call(() => _behaviour.OnStateUpdate(this, default, 0));
             }
         }
@@ -82,10 +82,10 @@ namespace UnityEngine
 
         void go(AnimatorState state)
         {
-            foreach (StateMachineBehaviour _behaviour in current?.behaviours ?? new StateMachineBehaviour[0]) {
+            foreach (StateMachineBehaviour _behaviour in _current?.behaviours ?? new StateMachineBehaviour[0]) {
                 Engine.call(() => _behaviour.OnStateExit(this, default, 0));
             }
-            current = state;
+            _current = state;
             _stateTime = 0f;
             foreach (StateMachineBehaviour _behaviour in state.behaviours) {
                 Engine.call(() => _behaviour.OnStateEnter(this, default, 0));
