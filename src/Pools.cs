@@ -91,21 +91,23 @@ public class Pools : MonoBehaviour
     }
 
     public void fireWallEffect(Vector3 _point, Quaternion _rotation) {
-        playEffect(_wallEffects[_wallIndex], _point, _rotation);
-        _wallIndex = (_wallIndex + 1) % _wallEffects.Length;
+        playEffect(_wallEffects, ref _wallIndex, _point, _rotation);
     }
 
     public void fireMetalEffect(Vector3 _point, Quaternion _rotation) {
-        playEffect(_metalEffects[_metalIndex], _point, _rotation);
-        _metalIndex = (_metalIndex + 1) % _metalEffects.Length;
+        playEffect(_metalEffects, ref _metalIndex, _point, _rotation);
     }
 
     public void fireBloodEffect(Vector3 _point, Quaternion _rotation) {
-        playEffect(_bloodEffects[_bloodIndex], _point, _rotation);
-        _bloodIndex = (_bloodIndex + 1) % _bloodEffects.Length;
+        playEffect(_bloodEffects, ref _bloodIndex, _point, _rotation);
     }
 
-    private void playEffect(GameObject _effect, Vector3 _point, Quaternion _rotation) {
+    /// <summary>
+    /// The effects of one kind take turns.
+    /// </summary>
+    private void playEffect(GameObject[] _effects, ref int _index, Vector3 _point, Quaternion _rotation) {
+        GameObject _effect = _effects[_index];
+        _index = (_index + 1) % _effects.Length;
         _effect.transform.position = _point;
         _effect.transform.rotation = _rotation;
         _effect.SetActive(true);
