@@ -121,8 +121,10 @@ public static class Host
 
     static object convert(string argument, Type type)
     {
-        if (type == typeof(GameObject)) return find(argument) ?? throw new ArgumentException("no object named " + argument);
-        if (type == typeof(Transform)) return (find(argument) ?? throw new ArgumentException("no object named " + argument)).transform;
+        if (type == typeof(GameObject) || type == typeof(Transform)) {
+            GameObject _object = find(argument) ?? throw new ArgumentException("no object named " + argument);
+            return type == typeof(Transform) ? _object.transform : _object;
+        }
         if (type.IsEnum) return Enum.Parse(type, argument);
         return Convert.ChangeType(argument, type, CultureInfo.InvariantCulture);
     }

@@ -71,7 +71,6 @@ namespace UnityEngine
                 foreach (GameObject _gone in _object.tree(false)) {
                     objects.Remove(_gone);
                     _timers.RemoveAll(t => t.target.gameObject == _gone);
-                    foreach (MonoBehaviour _behaviour in _gone._components.OfType<MonoBehaviour>()) _behaviour._enabled = false;
                 }
             }
             _destroyed.Clear();

@@ -155,14 +155,15 @@ namespace UnityEngine
         /// </summary>
         internal static void step(float deltaTime)
         {
+            Collider[] _colliders = Engine.active<Collider>().Where(c => !c.isTrigger).ToArray();
             foreach (Rigidbody _body in Engine.active<Rigidbody>()) {
                 _body.velocity += (gravity + _body._force) * deltaTime;
                 _body._force = Vector3.zero;
                 Collider _own = _body.GetComponent<Collider>();
                 Vector3 _extents = _own != null ? _own.extents : Vector3.zero;
                 Vector3 _from = _body.transform.position, _to = _from + _body.velocity * deltaTime;
-                foreach (Collider _collider in Engine.active<Collider>()) {
-                    if (_body.velocity.y > 0f || _collider == _own || _collider.isTrigger) continue;
+                foreach (Collider _collider in _colliders) {
+                    if (_body.velocity.y > 0f || _collider == _own) continue;
                     Vector3 _center = _collider.transform.position, _size = _collider.extents;
                     float _top = _center.y + _size.y;
                     if (MathF.Abs(_to.x - _center.x) <= _extents.x + _size.x && MathF.Abs(_to.z - _center.z) <= _extents.z + _size.z
