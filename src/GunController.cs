@@ -346,6 +346,7 @@ public class GunController : MonoBehaviour
         // the take-out animation.
         _localAimingProperties._aimMode = false;
         _weaponActive = false;
+        _shoot = false;
         _localAudioSource.PlayOneShot(_localShootingClips._aimingMode);
         _localAnimatonComponent[_localAnimationProperties._animationList[3]].time = 0f;
         _localAnimatonComponent[_localAnimationProperties._animationList[3]].speed = _localAnimationProperties._animationSpeed;
@@ -354,6 +355,12 @@ public class GunController : MonoBehaviour
     }
 
     public void disableGun() {
+        // A sniper zoom-out cut short by the take-out is finished here, so the next gun is seen
+        // and the scope is gone.
+        if (_gunType == Weapon_Type.Sniper) {
+            _localSniperScopeProperties._weaponCamera.cullingMask = _localSniperScopeProperties._defaultWeaponCameraLayerMask;
+            _localSniperScopeProperties._scopeTexture.color = new Color(1f, 1f, 1f, _localSniperScopeProperties._textureFadeOutAmmount);
+        }
         // Disabling triggers OnDisable, which unsubscribes and activates _nextGun, chaining the
         // weapon switch.
         _currentGun.SetActive(false);

@@ -185,6 +185,12 @@ public class JobTests : GameTest
         Assert.Equal(1 << 8, _weapon.cullingMask);
         Assert.True(find("Cross Hair").activeSelf);
         Assert.False(GunController._shootingMode);
+        // A switch that takes the sniper out before its zoom-out ends still shows the next gun.
+        Scenes.set(find("Sniper").GetComponent<GunController>(), ("_gunDisableTime", 0.04f));
+        run("click Gamemanager gunZoom", "wait 1", "click Gamemanager switchWeapon", "wait 0.1");
+        Assert.True(find("Handgun").activeSelf);
+        Assert.Equal(1 << 8, _weapon.cullingMask);
+        Assert.Equal(0f, find("Sniper Scope").GetComponent<GUITexture>().color.a);
     }
 
     [Fact]
@@ -197,6 +203,11 @@ public class JobTests : GameTest
         Assert.Equal(1, PlayerPrefs.GetInt("Weapon", 0));
         run("click Gamemanager onShootingDown", "wait 0.3", "click Gamemanager onShootingUp");
         Assert.True(get<int>(find("Rifle").GetComponent<GunController>(), "_localShootingProperties._currentClipCount") < 30);
+        // Fire held through a switch stops with the take-out, though the release comes after it.
+        run("click Gamemanager onShootingDown", "wait 0.3", "click Gamemanager switchWeapon");
+        int _clip = get<int>(find("Rifle").GetComponent<GunController>(), "_localShootingProperties._currentClipCount");
+        run("wait 0.2", "click Gamemanager onShootingUp", "wait 0.5");
+        Assert.Equal(_clip, get<int>(find("Rifle").GetComponent<GunController>(), "_localShootingProperties._currentClipCount"));
     }
 
     [Fact]
