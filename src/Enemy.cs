@@ -226,12 +226,13 @@ public class Enemy : MonoBehaviour
             CancelInvoke();
            
             _doll.deathPhenomen(_bulletForward, _hitPoint, _shootImpactFactor);
-            _localCentralMind.localUnitDeath(this.gameObject);
             // The blood projector is detached so it stays visible after the body is disabled.
             _localBloodProjector.transform.parent = null;
             _localBloodProjector.SetActive(true);
-            // Disabling fires OnDisable, which either recycles the path or destroys this enemy.
+            // Disabling fires OnDisable, which either recycles the path or destroys this enemy; the
+            // death is reported after it, so a replacement can take the freed path.
             this.gameObject.SetActive(false);
+            _localCentralMind.localUnitDeath(this.gameObject);
 
             _localDeath = true;
 

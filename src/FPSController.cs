@@ -105,7 +105,7 @@ public class FPSController : MonoBehaviour
         }
         // Unity already applies gravity once, so only the extra part is added; a multiplier of 1
         // adds nothing, 2 doubles gravity.
-        _localRigidBody.AddForce(Physics.gravity * (_localCharacterControllerSettings._gravityMultiplier - 1));
+        _localRigidBody.AddForce(Physics.gravity * (_localCharacterControllerSettings._gravityMultiplier - 1), ForceMode.Acceleration);
     }
     #endregion
 

@@ -436,9 +436,9 @@ public class GunController : MonoBehaviour
                 _localShootingProperties._ammoCount -= _localAmmoCount;
                 _localShootingProperties._currentClipCount += _localAmmoCount;
             } else {
-                // With less than a full clip in reserve all of it is added only if it fits; e.g.
-                // 10 spare and 25 in a clip of 30 adds nothing.
-                int _ammoCount = _localShootingProperties._ammoCount % _localShootingProperties._ammoPerClip;
+                // With less than a full clip in reserve only what fits is added; e.g. 10 spare and
+                // 25 in a clip of 30 adds 5.
+                int _ammoCount = Math.Min(_localShootingProperties._ammoCount % _localShootingProperties._ammoPerClip, _localShootingProperties._ammoPerClip - _localShootingProperties._currentClipCount);
                 if (_localShootingProperties._currentClipCount + _ammoCount <= _localShootingProperties._ammoPerClip) {
                     _localShootingProperties._ammoCount -= _ammoCount;
                     _localShootingProperties._currentClipCount += _ammoCount;

@@ -79,6 +79,7 @@ public class GunLocalBob : MonoBehaviour
             }
         } else {
             _finalPosition = _localMidPoint;
+            _midPoint = _localMidPoint;
         }
 
         if (groundedState) {

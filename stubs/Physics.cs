@@ -35,7 +35,8 @@ namespace UnityEngine
 
     public enum ForceMode
     {
-        Impulse
+        Impulse,
+        Acceleration
     }
 
     public class PhysicMaterial : Object { }
@@ -71,9 +72,10 @@ namespace UnityEngine
         internal Vector3 _force;
 
         /// <summary>
-        /// A force, spread over the next fixed step.
+        /// A force, spread over the next fixed step; with no mass, a force and an acceleration are
+        /// the same.
         /// </summary>
-        public void AddForce(Vector3 force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
             _force += force;
         }

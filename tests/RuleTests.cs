@@ -12,7 +12,7 @@ public class RuleTests : GameTest
     [Theory]
     [InlineData(100, 4, 92, 12)] // a full clip from a large reserve
     [InlineData(10, 2, 0, 12)] // a small reserve that fits
-    [InlineData(10, 5, 10, 5)] // a small reserve that does not fit
+    [InlineData(10, 5, 3, 12)] // a small reserve that does not fit tops up what fits
     public void Reloading_completes_by_the_reserve_and_clip_rules(int reserve, int clip, int reserveAfter, int clipAfter)
     {
         level(1);
