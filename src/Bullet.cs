@@ -85,23 +85,23 @@ public class Bullet : MonoBehaviour {
             {
                 
                 _newPosition = _targetHit.point;
-                Quaternion _rotDddd = Quaternion.FromToRotation(Vector3.up, _targetHit.normal);
+                Quaternion _hitRotation = Quaternion.FromToRotation(Vector3.up, _targetHit.normal);
                 _hitStatus = true;
                 if (_targetHit.collider.gameObject.tag == "Wall")
                 {
-                    _localPools.fireWallEffect(_targetHit.point, _rotDddd);
-                    _localPools.fireDecalEffect(_targetHit.point, _rotDddd);
+                    _localPools.fireWallEffect(_targetHit.point, _hitRotation);
+                    _localPools.fireDecalEffect(_targetHit.point, _hitRotation);
 
                 }
                 else if (_targetHit.collider.gameObject.tag == "Metal")
                 {
-                    _localPools.fireMetalEffect(_targetHit.point, _rotDddd);
-                    _localPools.fireDecalEffect(_targetHit.point, _rotDddd);
+                    _localPools.fireMetalEffect(_targetHit.point, _hitRotation);
+                    _localPools.fireDecalEffect(_targetHit.point, _hitRotation);
                 }
                 else if (_targetHit.collider.gameObject.tag == "Enemy")
                 {
               
-                    _localPools.fireBloodEffect(_targetHit.point, _rotDddd);
+                    _localPools.fireBloodEffect(_targetHit.point, _hitRotation);
                     // Anything tagged "Enemy" must carry an Enemy component on the collider's own
                     // object.
                     _targetHit.collider.GetComponent<Enemy>().bulletHit(transform.forward, _targetHit.point);
@@ -110,7 +110,7 @@ public class Bullet : MonoBehaviour {
                 else if(_targetHit.collider.gameObject.tag=="Player")
                 {
                     _localPlayerHealth.decreaseHealth(_bulletDemage);
-                    _localPools.fireBloodEffect(_targetHit.point, _rotDddd);
+                    _localPools.fireBloodEffect(_targetHit.point, _hitRotation);
                 }
                 
             }
