@@ -139,12 +139,12 @@ public class CentralMind : MonoBehaviour
         else if ((_localKill + _localAvailableEnemies.Count) < _enemiesToKill)
         {
             // Fills the scene back up to the maximum. Example: max 4 with 1 alive gives 3 spawns.
-            int _wayPointCount = Mathf.Abs(_maximumInSceneEnemiesCount - _localAvailableEnemies.Count);
+            int _spawnCount = Mathf.Abs(_maximumInSceneEnemiesCount - _localAvailableEnemies.Count);
             // Trims any overshoot past the target. Example: target 10, 7 kills, 1 alive, 3 slots
             // gives 11, so the offset is 1 and 2 enemies spawn.
-            int _newOffset = (_wayPointCount + _localKill + _localAvailableEnemies.Count) > _enemiesToKill ? _wayPointCount + _localKill + _localAvailableEnemies.Count - _enemiesToKill : 0;
-            _wayPointCount = _wayPointCount - Mathf.Abs(_newOffset);
-            for (int _i = 0; _i < _wayPointCount; _i++)
+            int _newOffset = (_spawnCount + _localKill + _localAvailableEnemies.Count) > _enemiesToKill ? _spawnCount + _localKill + _localAvailableEnemies.Count - _enemiesToKill : 0;
+            _spawnCount = _spawnCount - Mathf.Abs(_newOffset);
+            for (int _i = 0; _i < _spawnCount; _i++)
             {
                 localInstantiate();
             }
@@ -159,7 +159,7 @@ public class CentralMind : MonoBehaviour
     }
 
     /// <summary>
-    /// Does nothing when no path is free, so a wave can come up short of _wayPointCount.
+    /// Does nothing when no path is free, so a wave can come up short of _spawnCount.
     /// </summary>
     public void localInstantiate()
     {
@@ -168,12 +168,12 @@ public class CentralMind : MonoBehaviour
             
             GameObject _localRefrnc = Instantiate(_terroristGameObject, _instantiationPoint.position, Quaternion.identity) as GameObject;
             Enemy _centralEnemyReferece = _localRefrnc.GetComponent<Enemy>();
-            _centralEnemyReferece._wayPointIndex = _availablePaths[Random.Range(0, _availablePaths.Count)] as PathManager;
+            _centralEnemyReferece._spawnPath = _availablePaths[Random.Range(0, _availablePaths.Count)] as PathManager;
             // Takes the path out of the pool so two live enemies never share a route.
-            _availablePaths.Remove(_centralEnemyReferece._wayPointIndex);
+            _availablePaths.Remove(_centralEnemyReferece._spawnPath);
             _localAvailableEnemies.Add(_localRefrnc, _centralEnemyReferece);
             splineMove _localSplineMove = _localRefrnc.GetComponent<splineMove>();
-            _localSplineMove.SetPath(_centralEnemyReferece._wayPointIndex);
+            _localSplineMove.SetPath(_centralEnemyReferece._spawnPath);
             // The random waypoint (maximum exclusive) where the enemy stops to rest and shoot; it
             // must index an existing event on the path.
             _localSplineMove.events[Random.Range(_shootingMinWayPointRange, _shootingMaxWayPointRange)].AddListener(_centralEnemyReferece.putEnemyToRest);

@@ -106,7 +106,7 @@ public class Enemy : MonoBehaviour
     }
 
     [HideInInspector]
-    public PathManager _wayPointIndex;
+    public PathManager _spawnPath;
     void Start()
     {
         _hitlocations = GameObject.FindGameObjectsWithTag("Hit Locations");
@@ -388,7 +388,7 @@ public class Enemy : MonoBehaviour
     {
         if (_dynamicTerrorist)
         {
-            _localCentralMind._availablePaths.Add(_wayPointIndex);
+            _localCentralMind._availablePaths.Add(_spawnPath);
             gameObject.SetActive(false);
         }
         else

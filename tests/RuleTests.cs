@@ -89,7 +89,7 @@ public class RuleTests : GameTest
         GameObject _terrorist = find("Terrorist");
         run("wait 10");
         Vector3 _rest = _terrorist.transform.position;
-        PathManager _path = _terrorist.GetComponent<Enemy>()._wayPointIndex;
+        PathManager _path = _terrorist.GetComponent<Enemy>()._spawnPath;
         Assert.Contains(_rest, _path.waypoints.Skip(1).Select(w => w.position));
         Assert.True(child("Terrorist", "Shooting Light").activeSelf);
         run("wait 2");
