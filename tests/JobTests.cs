@@ -6,12 +6,12 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test for each job of ../shared/JOBS.md, numbered as there.
+/// One test for each job of the game, in the order a player meets them.
 /// </summary>
 public class JobTests : GameTest
 {
     [Fact]
-    public void Job01_splash_keeps_the_screen_awake_and_loads_the_menu_after_its_delay()
+    public void Splash_keeps_the_screen_awake_and_loads_the_menu_after_its_delay()
     {
         Screen.sleepTimeout = 0;
         load(0);
@@ -23,7 +23,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job02_menu_flow_from_play_to_a_scene_panel_and_back()
+    public void Menu_flow_from_play_to_a_scene_panel_and_back()
     {
         load(2, ("Levels1-10", 3));
         run("click Menu OnPlay");
@@ -40,7 +40,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job03_level_selection_saves_the_level_asks_for_an_ad_and_loads_gameplay()
+    public void Level_selection_saves_the_level_asks_for_an_ad_and_loads_gameplay()
     {
         load(2);
         Assert.Contains("interstitial", run("click Menu OnLevelSelection 4"));
@@ -52,7 +52,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job04_sound_toggles_and_holds_on_the_next_start()
+    public void Sound_toggles_and_holds_on_the_next_start()
     {
         load(2);
         run("click Menu OnSound");
@@ -68,14 +68,14 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job05_more_games_opens_the_link()
+    public void More_games_opens_the_link()
     {
         load(2);
         Assert.Contains("Opening https://example.com/more", run("click Menu OnMoreGames https://example.com/more"));
     }
 
     [Fact]
-    public void Job06_escape_shows_the_quit_dialog_once_no_closes_it_yes_quits()
+    public void Escape_shows_the_quit_dialog_once_no_closes_it_yes_quits()
     {
         load(2);
         string _said = run("hold Escape", "wait 0.1", "release Escape");
@@ -88,7 +88,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job07_next_returns_to_the_level_panel_of_the_band_just_played()
+    public void Next_returns_to_the_level_panel_of_the_band_just_played()
     {
         load(2, ("Levels11-20", 4));
         run("click Menu OnSceneSelection Levels11-20", "click Menu OnLevelSelection 13", "wait 0.02");
@@ -101,7 +101,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job08_level_start_sets_health_weapon_position_level_and_next()
+    public void Level_start_sets_health_weapon_position_level_and_next()
     {
         level(20, weapon: 2);
         Assert.Equal(100f - 3f * 19, PlayerPrefs.GetFloat("Health", 0f));
@@ -113,7 +113,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job09_moving_walks_runs_jumps_bobs_the_gun_and_looks_around()
+    public void Moving_walks_runs_jumps_bobs_the_gun_and_looks_around()
     {
         level(1);
         Transform _player = find("Player").transform, _bob = find("Gun Bob").transform;
@@ -137,7 +137,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job10_firing_sends_a_pooled_bullet_to_the_target_and_alerts_the_enemies()
+    public void Firing_sends_a_pooled_bullet_to_the_target_and_alerts_the_enemies()
     {
         level(1);
         GunController _gun = find("Handgun").GetComponent<GunController>();
@@ -152,7 +152,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job11_an_empty_clip_reloads_by_itself_from_the_reserve()
+    public void An_empty_clip_reloads_by_itself_from_the_reserve()
     {
         level(1);
         GunController _gun = find("Handgun").GetComponent<GunController>();
@@ -167,7 +167,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job12_the_sniper_scope_zooms_in_and_out()
+    public void The_sniper_scope_zooms_in_and_out()
     {
         level(1, weapon: 2);
         Camera _main = find("Main Camera").GetComponent<Camera>(), _weapon = find("Weapon Camera").GetComponent<Camera>();
@@ -194,7 +194,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job13_switching_takes_the_next_gun_in_and_saves_it()
+    public void Switching_takes_the_next_gun_in_and_saves_it()
     {
         level(1);
         run("wait 0.6", "click Gamemanager switchWeapon", "wait 1.2");
@@ -211,7 +211,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job14_bullets_return_to_the_pool_after_a_hit_or_their_lifetime_and_decals_expire()
+    public void Bullets_return_to_the_pool_after_a_hit_or_their_lifetime_and_decals_expire()
     {
         level(1);
         fire(new Vector3(-5f, 1f, 0f), new Vector3(-12f, 1f, 0f));
@@ -228,7 +228,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job15_alerted_enemies_turn_to_the_player_and_fire_at_the_player_or_the_hit_locations()
+    public void Alerted_enemies_turn_to_the_player_and_fire_at_the_player_or_the_hit_locations()
     {
         level(1);
         find("Central Mind").GetComponent<CentralMind>().alertAvailableUnits();
@@ -244,7 +244,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job16_a_dead_enemy_leaves_its_pushed_ragdoll_and_blood_and_is_destroyed()
+    public void A_dead_enemy_leaves_its_pushed_ragdoll_and_blood_and_is_destroyed()
     {
         level(1);
         GameObject _enemy = find("Enemy"), _ragdoll = child("Enemy", "Ragdoll"), _blood = child("Enemy", "Blood Projector");
@@ -263,7 +263,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job17_the_kill_count_reaches_the_target_and_the_win_follows_the_interval()
+    public void The_kill_count_reaches_the_target_and_the_win_follows_the_interval()
     {
         level(1);
         kill("Enemy");
@@ -278,7 +278,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job18_the_kill_view_slows_time_and_sound_then_restores_both_and_goes()
+    public void The_kill_view_slows_time_and_sound_then_restores_both_and_goes()
     {
         level(1);
         kill("Enemy");
@@ -292,7 +292,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job19_a_win_shows_its_dialog_saves_progress_then_an_ad_and_a_pause()
+    public void A_win_shows_its_dialog_saves_progress_then_an_ad_and_a_pause()
     {
         level(1);
         run("click Gamemanager GameDecision Win");
@@ -305,7 +305,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job20_the_level_is_lost_when_the_players_health_runs_out()
+    public void The_level_is_lost_when_the_players_health_runs_out()
     {
         level(30);
         Vector3 _player = find("Player").transform.position, _from = _player + new Vector3(3f, 0f, 0f);
@@ -323,7 +323,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job21_pause_resume_restart_and_main_menu()
+    public void Pause_resume_restart_and_main_menu()
     {
         level(3);
         Assert.Contains("Unity and Heyzap", run("click Gamemanager OnPause"));
@@ -343,7 +343,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job22_escape_opens_the_quit_dialog_cancel_resumes_quit_goes_to_the_splash()
+    public void Escape_opens_the_quit_dialog_cancel_resumes_quit_goes_to_the_splash()
     {
         level(1);
         run("hold Escape", "wait 0.1", "release Escape");
